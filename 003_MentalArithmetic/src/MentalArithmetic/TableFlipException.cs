@@ -1,0 +1,11 @@
+using System;
+
+namespace Bellanex.MentalArithmetic
+{
+    public class TableFlipException : Exception
+    {
+        public TableFlipException()
+        {
+        }
+    }
+}
