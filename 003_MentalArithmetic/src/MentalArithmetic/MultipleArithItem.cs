@@ -60,7 +60,7 @@ namespace Bellanex.MentalArithmetic
             }
             if (CarryNum >= 0)
             {
-                int crynum = CarryNumForAdd(opadd.Result, opor.Result);
+                int crynum = CarryNumForMultiple(opadd.Result, opor.Result);
                 if (CarryNum != crynum)
                 {
                     return null;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Force.DeepCloner;
 using Xamarin.Forms;
@@ -56,6 +57,7 @@ namespace MAApp.Views.Items
                         ecSumMax.Text = (add.SumMax - 1).ToString();
                         scCarryadd.On = (add.CarryNum >= 0);
                         ScCarryadd_OnChanged(null, null);
+                        if (add.CarryNum >= 0) eccarryadd.Text = add.CarryNum.ToString();
                         break;
                     case SubArithItem sub:
                         Minuend = sub.Minuend.DeepClone();
@@ -68,6 +70,7 @@ namespace MAApp.Views.Items
                         ecDifferenceMaxNum.Text = (sub.DifferenceMaxNum - 1).ToString();
                         scMinborrow.On = (sub.BorrowingNum >= 0);
                         ScMinborrow_OnChanged(null, null);
+                        if (sub.BorrowingNum >= 0) ecMinborrow.Text = sub.BorrowingNum.ToString();
                         break;
                     case MultipleArithItem mul:
                         Multiplicand = mul.Multiplicand.DeepClone();
@@ -80,6 +83,7 @@ namespace MAApp.Views.Items
                         ecProductMax.Text = (mul.ProductMaxNum - 1).ToString();
                         scCarrymul.On = (mul.CarryNum >= 0);
                         ScCarrymul_OnChanged(null, null);
+                        if (mul.CarryNum >= 0) eccarrymul.Text = mul.CarryNum.ToString();
                         break;
                     case DivideArithItem div:
                         Divident = div.Divident.DeepClone();
@@ -274,6 +278,11 @@ namespace MAApp.Views.Items
             {
                 await DisplayAlert("口算助手", "参数不正确", "好的");
             }
+        }
+
+        T GetArithItem<T>() where T : ArithItem
+        {
+            return (T)Item.AllowedOperator.First(x => x is T);
         }
 
         async void Cancel_Clicked(object sender, EventArgs e)
