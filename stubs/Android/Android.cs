@@ -62,14 +62,7 @@ namespace Android.Graphics
     {
         public Color(int r, int g, int b)
         {
-            R = (byte)r;
-            G = (byte)g;
-            B = (byte)b;
         }
-
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
     }
 }
 
@@ -80,15 +73,15 @@ namespace Android.Views
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-        public Graphics.Color BackgroundColor { get; private set; }
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            (PaddingLeft, PaddingTop, PaddingRight, PaddingBottom) = (left, top, right, bottom);
+            (PaddingLeft, PaddingTop, PaddingRight) = (left, top, right);
         }
 
-        public void SetBackgroundColor(Graphics.Color color) => BackgroundColor = color;
+        public void SetBackgroundColor(Graphics.Color color)
+        {
+        }
     }
 
     public class ViewGroup : View
@@ -113,8 +106,8 @@ namespace Android.Widget
 
     public class TextView : Views.View
     {
-        public Graphics.Color TextColor { get; private set; }
-
-        public void SetTextColor(Graphics.Color color) => TextColor = color;
+        public void SetTextColor(Graphics.Color color)
+        {
+        }
     }
 }

@@ -101,8 +101,6 @@ namespace Xamarin.Forms
             set { mainPage = value; value.Parent = this; UpdateTop(); }
         }
 
-        public IReadOnlyList<Page> Modals => ModalStack.ToList();
-
         public IReadOnlyList<IAlert> Alerts => alerts.ToList();
 
         internal Task ShowAlert(string title, string message, string cancel)
@@ -259,7 +257,6 @@ namespace Xamarin.Forms
 
     public enum TextAlignment
     {
-        Start,
         Center,
         End
     }

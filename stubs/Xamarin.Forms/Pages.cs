@@ -136,7 +136,6 @@ namespace Xamarin.Forms
 
     public enum MasterBehavior
     {
-        Default,
         SplitOnLandscape
     }
 

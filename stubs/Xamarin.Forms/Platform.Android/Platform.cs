@@ -28,9 +28,10 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
-        public Application Application { get; private set; }
-
-        protected void LoadApplication(Application application) => Application = application;
+        // the Application made itself Application.Current; the phone shows it
+        protected void LoadApplication(Application application)
+        {
+        }
     }
 
     public static class ColorExtensions
