@@ -62,12 +62,12 @@ namespace Tests
         [Fact]
         public void StartShowsTheListAndTheMenuOpensAbout()
         {
-            var output = Run("menu", "tap 关于道业惑", "tap 了解更多", "menu", "tap 口算生成");
+            var output = Run("menu", "tap 关于道业惑", "wait == 晨星 ==", "tap 了解更多", "menu", "tap 口算生成", "wait 添加题型");
             var screens = output.Split("> ");
             Assert.Contains("== 晨星口算生成 ==\n[添加题型] (addbtn)\n[生成]\n[选项]", screens[0]);
             Assert.Contains("- 口算生成\n- 关于道业惑", screens[1]);
-            Assert.Contains("== 晨星 ==\n[了解更多]", screens[2]);
-            Assert.Contains("open: https://www.chenxing.example/?ma", screens[3]);
+            Assert.Contains("== 晨星 ==\n[了解更多]", screens[3]);
+            Assert.Contains("open: https://www.chenxing.example/?ma", screens[4]);
             Assert.Contains("== 晨星口算生成 ==", Last(output));
         }
 
