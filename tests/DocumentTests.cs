@@ -51,7 +51,9 @@ namespace Tests
         public void AndroidWritesAWordDocumentShowsItsPdfAndSharesACopy()
         {
             var home = NewHome();
-            var output = Run(home, false, TwoTypesOf25.Concat(new[] { "tap 生成", "wait 文档内容", "tap 发送" }).ToArray());
+            var documents = Path.Combine(home, "data", "sdcard", "Documents");
+            var output = Run(home, false, TwoTypesOf25.Concat(new object[] { "tap 生成", "wait 文档内容", "tap 发送",
+                (System.Action)(() => File.WriteAllText(Directory.GetFiles(documents).Single(), "stale")), "tap 发送" }).ToArray());
             var doc = Directory.GetFiles(Path.Combine(home, "tmp"), "*.doc").Single();
             using (var word = ZipFile.OpenRead(doc))
             using (var body = new StreamReader(word.GetEntry("word/document.xml").Open()))
@@ -64,9 +66,9 @@ namespace Tests
             Assert.Matches($@"\n *{Question}( +{Question}){{2}}\n", text);
             Assert.Contains("1/1", text);
             Assert.Contains("permission: StoragePermission granted", output);
-            var shared = Path.Combine(home, "data", "sdcard", "Documents", "velvolix" + Path.GetFileName(doc));
+            var shared = Path.Combine(documents, "velvolix" + Path.GetFileName(doc));
             Assert.Contains($"share: 试题: {shared}", output);
-            Assert.True(File.Exists(shared));
+            Assert.Equal(File.ReadAllBytes(doc), File.ReadAllBytes(shared)); // shared again: copied again
         }
 
         [Fact]
@@ -86,11 +88,14 @@ namespace Tests
         }
 
         [Fact]
-        public void CancelStopsGeneratingAndReturnsToTheList()
+        public void CancelStopsGeneratingAndAFailureAlertsAndReturnsToTheList()
         {
-            var output = Run("tap 添加题型", "tap 加法", "set ecSumMin 100", "set ecSumMax 200", "tap 保存", "tap 生成", "tap 取消");
+            var output = Run("tap 添加题型", "tap 加法", "set ecSumMin 100", "set ecSumMax 200", "tap 保存", "tap 生成", "tap 取消",
+                "hold 加法(10道题) 删除", "tap 添加题型", "tap 混合运算(含连加等)", "set scadd off", "set scsub off", "tap 保存", "tap 生成", "tap 好的");
             var screens = output.Split("> ");
             Assert.Contains("progress: 0%\n正在生成试题...", screens[6]);
+            Assert.Contains("== 晨星口算生成 ==", screens[7]);
+            Assert.Contains("alert: 星禾\n生成试题失败", screens[14]);
             Assert.Contains("== 晨星口算生成 ==", Last(output));
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Bellanex.MentalArithmetic;
 using Xunit;
 using Old = MentalArithmetic;
@@ -43,7 +44,8 @@ public class LibraryTests
     [InlineData("-", 52, 17, 1)]
     [InlineData("-", 100, 1, 2)]  // borrow through the zeros
     [InlineData("*", 12, 3, 0)]
-    [InlineData("*", 25, 4, 1)]
+    [InlineData("*", 25, 4, 2)]   // 5×4 carries 2, so 2×4+2 carries
+    [InlineData("*", 4, 25, 2)]   // the one-digit factor first
     [InlineData("*", 19, 29, 2)]  // 9×9 carries 8, so 1×2+8 carries
     public void CarryAndBorrowCounts(string op, int a, int b, int expected)
     {
@@ -150,6 +152,26 @@ public class LibraryTests
             AllowedOperator = new[] { "+", "-", "*" }.Select(op => Digits(op)).ToList(),
         };
         Assert.All(Operators(item), ops => Assert.Equal("+-×", ops));
+        // × never fits an operand of +: the mismatch uses it up, and the expression starts again
+        item.OperatorNumRange = Num(2, 3);
+        item.AllowedOperator = new List<ArithItem> { Digits("+"), Build("*", Num(1, 10), Num(1, 10), 30, 82) };
+        Assert.All(Operators(item), ops => Assert.Equal("+×", ops));
+    }
+
+    [Fact]
+    public async Task CompoundThatNeverFitsStopsOnCancel()
+    {
+        var item = new CompoundArithItem { OperatorNumRange = Num(2, 3), AllowedOperator = new List<ArithItem> { Build("*", Num(1, 10), Num(1, 10), 30, 82) } };
+        var cts = new CancellationTokenSource(200);
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Task.Run(() => item.GetResult(cts.Token)).WaitAsync(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
+    public void CompositeOperandOutOfItsRangeIsTriedAgain()
+    {
+        var item = Build("+", Build("*", Num(1, 10), Num(1, 10), 0, 10), Num(1, 10), 0, 99);
+        item.ReqNumber = 5;
+        Assert.Equal(5, item.Generate(new List<string>(), T, null).Count);
     }
 
     [Fact]

@@ -53,6 +53,10 @@ namespace Bellanex.MentalArithmetic
             }
             var opadd = Addend.GetResult(token);
             var opor = Addor.GetResult(token);
+            if (opadd == null || opor == null)
+            {
+                return null;
+            }
             int r = opadd.Result + opor.Result;
             if (r < SumMin || r >= SumMax)
             {

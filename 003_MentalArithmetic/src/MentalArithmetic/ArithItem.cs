@@ -150,8 +150,9 @@ namespace Bellanex.MentalArithmetic
 
         public int CarryNumForMultiple(int a1, int a2)
         {
-            var l1 = GetBCDBytes(a1);
-            var l2 = GetBCDBytes(a2);
+            // 一位数的因数(l2)乘另一个因数的每一位
+            var l1 = GetBCDBytes(a2 < 10 ? a1 : a2);
+            var l2 = GetBCDBytes(a2 < 10 ? a2 : a1);
             int carrynum = 0;
             int carry = 0;
             int i = 0;
@@ -164,7 +165,7 @@ namespace Bellanex.MentalArithmetic
                     sum = l1[i];
                     isover = false;
                 }
-                int sum2 = 0;
+                int sum2 = l2.Count == 1 ? l2[0] : 0;
                 if (l2.Count > i)
                 {
                     sum2 = l2[i];

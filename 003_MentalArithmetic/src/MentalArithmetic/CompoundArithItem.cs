@@ -62,6 +62,10 @@ namespace Bellanex.MentalArithmetic
 
         private ArithItem GetNextOperator(List<ArithItem> availble, out NumberArithItem outrange)
         {
+            if (OneOperatorOnlyOnce && availble.Count == 0)
+            {
+                throw new TableFlipException();
+            }
             int i = RandomGen.Next(0, availble.Count);
             outrange = null;
             ArithItem ret = null;
@@ -213,6 +217,10 @@ namespace Bellanex.MentalArithmetic
                     var itertor = GetNextOperator(avalible, out rg);
                     for (int i = 1; i < nc; )
                     {
+                        if (token.IsCancellationRequested)
+                        {
+                            throw new OperationCanceledException();
+                        }
                         var newoper = GetNextOperator(avalible, out rg);
                         int idx = RandomGen.Next(0, i + 1);
                         try
@@ -232,6 +240,10 @@ namespace Bellanex.MentalArithmetic
                 }
                 catch(TableFlipException)
                 {
+                    if (token.IsCancellationRequested)
+                    {
+                        throw new OperationCanceledException();
+                    }
                     continue;
                 }
             }

@@ -55,6 +55,10 @@ namespace Bellanex.MentalArithmetic
             }
             var opadd = Divident.GetResult(token);
             var opor = Dividor.GetResult(token);
+            if (opadd == null || opor == null)
+            {
+                return null;
+            }
             if (opor.Result == 0)
             {
                 return null;

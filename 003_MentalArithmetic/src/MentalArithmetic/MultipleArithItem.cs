@@ -53,6 +53,10 @@ namespace Bellanex.MentalArithmetic
             }
             var opadd = Multiplicand.GetResult(token);
             var opor = Multiplier.GetResult(token);
+            if (opadd == null || opor == null)
+            {
+                return null;
+            }
             int r = opadd.Result * opor.Result;
             if (r < ProductMinNum || r >= ProductMaxNum)
             {

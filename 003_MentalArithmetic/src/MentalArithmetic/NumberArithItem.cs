@@ -72,11 +72,14 @@ namespace Bellanex.MentalArithmetic
                             tz *= 10;
                         }
                         val = val / tz * tz;
-                        if (val != 0)
+                        if (val != 0 && val >= Min)
                         {
                             break;
                         }
-                        
+                        if (token.IsCancellationRequested)
+                        {
+                            throw new OperationCanceledException();
+                        }
                     }
                     else
                     {

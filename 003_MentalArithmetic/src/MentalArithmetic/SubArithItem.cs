@@ -53,6 +53,10 @@ namespace Bellanex.MentalArithmetic
             }
             var opadd = Minuend.GetResult(token);
             var opor = Subtrahend.GetResult(token);
+            if (opadd == null || opor == null)
+            {
+                return null;
+            }
             int r = opadd.Result - opor.Result;
             if (DifferenceMinNum > r || DifferenceMaxNum <= r)
             {

@@ -157,13 +157,16 @@ namespace MAApp.Views
            catch (AggregateException agg)
             {
                 DeviceDisplay.KeepScreenOn = false;
-                var ce = agg.Flatten().InnerExceptions.First(x => x is OperationCanceledException);
+                var ce = agg.Flatten().InnerExceptions.FirstOrDefault(x => x is OperationCanceledException);
                 if (ce != null)
                 {
                     // cancelled
                     await PopupNavigation.Instance.PopAsync(true);
                     return;
                 }
+                await PopupNavigation.Instance.PopAsync(true);
+                await DisplayAlert("星禾", "生成试题失败，请检查题型的设置是否正确", "好的");
+                return;
             }
             finally
             {
@@ -440,7 +443,7 @@ namespace MAApp.Views
                     j = 0;
                 }
             }
-            if (row.Cells.Count > 0)
+            if (j > 0)
             {
                 for(;j<colnum;j++)
                 {

@@ -123,8 +123,9 @@ namespace MentalArithmetic
         }
         public int CarryNumForMultiple(int a1, int a2)
         {
-            List<byte> val1 = GetBCDBytes(a1);
-            List<byte> val2 = GetBCDBytes(a2);
+            // 一位数的因数(val2)乘另一个因数的每一位
+            List<byte> val1 = GetBCDBytes(a2 < 10 ? a1 : a2);
+            List<byte> val2 = GetBCDBytes(a2 < 10 ? a2 : a1);
 
             int bitnum = 0;
             int carry = 0;
@@ -138,7 +139,7 @@ namespace MentalArithmetic
                     b1 = val1[i];
                     end = false;
                 }
-                byte b2 = 0;
+                byte b2 = val2.Count == 1 ? val2[0] : (byte)0;
                 if (val2.Count > i)
                 {
                     b2 = val2[i];

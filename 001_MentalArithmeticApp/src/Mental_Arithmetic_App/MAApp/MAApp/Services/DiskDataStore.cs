@@ -80,8 +80,15 @@ namespace MAApp.Services
                     }
                 }
             }
-            catch(Exception)
+            catch(FileNotFoundException)
             { }
+            catch(Exception)
+            {
+                // 读不出的数据另存一份，免得下次保存时被覆盖
+                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "data.txt");
+                System.IO.File.Copy(path, path + ".bak", true);
+                throw;
+            }
             return this.items;
         }
 

@@ -63,6 +63,7 @@ namespace MAApp.ViewModels
             }
             catch (Exception)
             {
+                Application.Current.MainPage.DisplayAlert("星禾", "读取已保存的题型失败", "好的");
             }
             finally
             {

@@ -57,7 +57,7 @@ namespace MAApp.Views
                     }
                     localPath = Path.Combine(DocumentFolder, "velvolix" + Path.GetFileName(_origpath));
                 
-                    File.Copy(_origpath, localPath);
+                    File.Copy(_origpath, localPath, true);
                 }
                 catch (Exception)
                 {
