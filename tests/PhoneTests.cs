@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The jobs, driven through the stand-in phone's commands, each on a fresh phone
+    // What the app does, driven through the stand-in phone's commands, each on a fresh phone
     // (its own XDG_DATA_HOME and TMPDIR).
     public class PhoneTests
     {

@@ -26,7 +26,7 @@ namespace Bellanex.MentalArithmetic
                 CancellationToken = token
             }, (lstitem) =>
             {
-                var generateItem = lstitem.Generate(res, token, (cur, itemtotal) =>
+                lstitem.Generate(res, token, (cur, itemtotal) =>
                 {
                     try
                     {

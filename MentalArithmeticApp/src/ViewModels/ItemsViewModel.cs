@@ -27,9 +27,8 @@ namespace MAApp.ViewModels
 
         void AddCallBack(AddMenuPage obj, ArithItem item)
         {
-            var newItem = item as ArithItem;
-            Items.Add(newItem);
-            DataStore.AddItemAsync(newItem);
+            Items.Add(item);
+            DataStore.AddItemAsync(item);
         }
 
         public void Save()

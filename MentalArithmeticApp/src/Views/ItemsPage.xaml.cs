@@ -143,7 +143,7 @@ namespace MAApp.Views
             {
                 await Task.Run(() =>
                 {
-                    res = Generator.Generate(items, new Bellanex.MentalArithmetic.GlobalOptions() { ConCurrentTask = 1 }, progpage.UpdateProgress, tokensource.Token);
+                    res = Generator.Generate(items, new GlobalOptions() { ConCurrentTask = 1 }, progpage.UpdateProgress, tokensource.Token);
                 });
                 DeviceDisplay.KeepScreenOn = false;
            }
@@ -411,9 +411,9 @@ namespace MAApp.Views
             table.Rows.Add(new object[] { "试卷编号", "班级", "姓名", "成绩" });
 
             table.Draw(header.Graphics, new PointF(0, 0));
-            PdfPen redPen = new PdfPen(PdfBrushes.Black, 0.1f);
+            PdfPen blackPen = new PdfPen(PdfBrushes.Black, 0.1f);
 
-            header.Graphics.DrawLine(redPen, 0, 32, page.Size.Width, 32);
+            header.Graphics.DrawLine(blackPen, 0, 32, page.Size.Width, 32);
 
             // Add header at the top correction
             document.Template.Top = header;

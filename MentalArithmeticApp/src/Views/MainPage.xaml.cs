@@ -18,7 +18,7 @@ namespace MAApp.Views
         {
             InitializeComponent();
             MasterBehavior = MasterBehavior.SplitOnLandscape;
-            MenuPages.Add(0, (NavigationPage)Detail);
+            MenuPages.Add((int)MenuItemType.Browse, (NavigationPage)Detail);
         }
 
         public async Task NavigateFromMenu(int id)

@@ -13,7 +13,7 @@ namespace MAApp.Views
         private CancellationTokenSource Src;
         public void UpdateProgress(int cur,int total)
         {
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { progcirc.Progress = (double)(cur*100.0f/ total); });
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { progcirc.Progress = cur*100.0f/ total; });
         }
         public ProgressPage(string v,int n, CancellationTokenSource tokensource)
         {

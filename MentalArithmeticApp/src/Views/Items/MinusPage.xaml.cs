@@ -9,8 +9,8 @@ namespace MAApp.Views.Items
   [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class MinusPage : ContentPage
   {
-    Bellanex.MentalArithmetic.ArithItem Minuend = null;
-    Bellanex.MentalArithmetic.ArithItem Subtrahend = null;
+    ArithItem Minuend = null;
+    ArithItem Subtrahend = null;
     Func<SubArithItem, bool, ContentPage, Task> _finiishcb;
     private SubArithItem Item { get; set; }
     public MinusPage(SubArithItem item, bool pushnav, Func<SubArithItem, bool, ContentPage, Task> finiishcb)

@@ -57,8 +57,8 @@ namespace MAApp.Views.Items
             }
         }
 
-        Bellanex.MentalArithmetic.ArithItem Multiplicand = null;
-        Bellanex.MentalArithmetic.ArithItem Multiplier = null;
+        ArithItem Multiplicand = null;
+        ArithItem Multiplier = null;
         Func<MultipleArithItem, bool, ContentPage, System.Threading.Tasks.Task> _finiishcb;
 
         async void Save_Clicked(object sender, EventArgs e)

@@ -1,10 +1,8 @@
 using Android.Content;
 using Android.Widget;
-using MAApp.Droid;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using TableViewModelRenderer = Xamarin.Forms.Platform.Android.TableViewModelRenderer;
 
 namespace MAApp.Droid
 {
@@ -16,7 +14,7 @@ namespace MAApp.Droid
 
         bool IsHeader(Cell cell)
         {
-            var container = ((Element)cell).Parent as TableView;
+            var container = cell.Parent as TableView;
 
             return (container?.Root.All(section => !section.Contains(cell))).GetValueOrDefault();
         }
@@ -33,7 +31,7 @@ namespace MAApp.Droid
             {
          
                 var layout = (LinearLayout)view;
-                var innerView = (TextView)((LinearLayout)((Android.Views.ViewGroup)((LinearLayout)((Android.Views.ViewGroup)layout).GetChildAt(0)))
+                var innerView = (TextView)((LinearLayout)((LinearLayout)layout.GetChildAt(0))
                     .GetChildAt(1)).GetChildAt(0);
 
                 innerView.SetPadding(innerView.PaddingLeft, innerView.PaddingTop + 30, innerView.PaddingRight, 0);
